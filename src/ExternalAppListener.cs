@@ -38,6 +38,7 @@ namespace Adjstuf
             // Create the parameters for the window as would be used be used by the .NET Window or Form class
             // in the creation of the new window.
             CreateParams cp = new CreateParams();
+            cp.Caption = "";
 
             // Create the actual window
             this.CreateHandle(cp);
