@@ -114,16 +114,18 @@ namespace Adjstuf
 
         public void fillscreen(int row, int col, int height, int width, string text, int color)
         {
+            CellColor cellColor = TextColor(color);
             ForEachCell(row, col, height, width, cell =>
             {
                 cell.character = text;
-                cell.color = TextColor(color);
+                cell.color = cellColor;
             });
         }
 
         public void setattrib(int row, int col, int height, int width, int color)
         {
-            ForEachCell(row, col, height, width, cell => cell.color = TextColor(color));
+            CellColor cellColor = TextColor(color);
+            ForEachCell(row, col, height, width, cell => cell.color = cellColor);
         }
 
         public void printstring(int row, int col, string text)
