@@ -25,6 +25,7 @@ namespace Adjstuf
         private int ButtonBuffer = 5;
         private int MinimumWidth = 200;
         private int MinimumHeight = 100;
+        private static readonly Font ControlFont = new Font("Consolas", 8);
         /// <summary>
         /// Holds the hot key of the chosen button; ShowDialog returns it upper-cased.
         /// </summary>
@@ -88,11 +89,16 @@ namespace Adjstuf
 
         /// <summary>
         /// Replays keys from the main form's log without showing the dialog. It returns the chosen
-        /// button's hot key, or throws when the log is absent or runs out; the caller treats any
-        /// exception as the end of replay.
+        /// button's hot key, '-' as ShowDialog does when there are no buttons or no message lines,
+        /// or throws when the log is absent or runs out; the caller treats any exception as the end
+        /// of replay.
         /// </summary>
         public char processLogFile()
         {
+            // Recording logs no key for these, since ShowDialog does not show them.
+            if (Buttons.Count == 0 || Labels.Count == 0)
+                return '-';
+
             if (mainForm.LogFile == null || mainForm.LogFileLine >= mainForm.LogFile.Count)
                 throw new Exception();    // let calling routine know not to keep calling this routine.
 
@@ -149,9 +155,12 @@ namespace Adjstuf
 
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
-            // The cast to char keeps only the low 16 bits, so the modifier flags in keyData are
-            // dropped before comparing with the hot keys.
-            string charPressed = ((char)(int)keyData).ToString().ToUpper();
+            // The modifier flags in keyData are dropped before comparing with the hot keys. Only
+            // the letter and digit keys, and the number pad's digits, stand for their characters.
+            Keys keyCode = keyData & Keys.KeyCode;
+            if (keyCode >= Keys.NumPad0 && keyCode <= Keys.NumPad9)
+                keyCode = Keys.D0 + (keyCode - Keys.NumPad0);
+            string charPressed = keyCode >= Keys.D0 && keyCode <= Keys.Z ? ((char)keyCode).ToString() : "";
 
             foreach (Button button in Buttons)
             {
@@ -197,7 +206,7 @@ namespace Adjstuf
         public void AddNewMessageTextLine(string text)
         {
             Label messageText = new Label();
-            messageText.Font = new Font("Consolas", 8);
+            messageText.Font = ControlFont;
             messageText.AutoSize = true;
             messageText.Text = text;
             panel1.Controls.Add(messageText);
@@ -213,7 +222,7 @@ namespace Adjstuf
         {
             Button newButton = new Button();
 
-            newButton.Font = new Font("Consolas", 8);
+            newButton.Font = ControlFont;
 
             newButton.TabIndex = tabIndex;
 
@@ -254,12 +263,13 @@ namespace Adjstuf
         private void SelectButton(object button)
         {
             Button b = button as Button;
+            mainForm.AddLogEntryPos(b.Tag.ToString());
             Val = b.Tag.ToString()[0];
             Close();
         }
 
         /// <summary>
-        /// Needs at least one button. Example: two 75-pixel buttons give 75+75+5 = 155; with a
+        /// Example: two 75-pixel buttons give 75+75+5 = 155; with a
         /// widest label of 120 that becomes 155+10 = 165, raised to the 200 minimum, so Width =
         /// 204. The extra pixels let the blue backdrop show around the inset panel as a frame.
         /// </summary>
@@ -282,7 +292,7 @@ namespace Adjstuf
             // the 100 minimum, so Height = 102.
             int height = Labels.Sum(a => a.Height);
             height += BufferTop;
-            int buttonHeights = Buttons[0].Height;
+            int buttonHeights = Buttons.Count > 0 ? Buttons[0].Height : 0;
             height += buttonHeights;
             height += BufferTop * 2;
             height = height < MinimumHeight ? MinimumHeight : height;

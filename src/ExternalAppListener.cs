@@ -289,6 +289,13 @@ namespace Adjstuf
             mainForm.LogFileLine = 0;
             mainForm.LogFilePos = 0;
 
+            // A log that does not exist is not replayed.
+            if (!File.Exists(mainForm.LogFileFullPath))
+            {
+                mainForm.LogFile = null;
+                return;
+            }
+
             mainForm.LogFile = new List<string>();
             // The list starts with one blank entry, the same layout open_logfile creates.
             mainForm.LogFile.Add("");
@@ -314,7 +321,8 @@ namespace Adjstuf
                 }
             }
 
-            if (mainForm.LogFile == null || mainForm.LogFile.Count == 0)
+            // Nothing was loaded beyond the blank entry, so there is nothing to replay.
+            if (mainForm.LogFile == null || mainForm.LogFile.Count <= 1)
             {
                 mainForm.LogFile = null;
                 return;

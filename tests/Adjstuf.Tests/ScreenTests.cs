@@ -27,19 +27,52 @@ namespace Adjstuf.Tests
         }
 
         /// <summary>
-        /// Hands a key message to the form as the message loop does: first PreProcessMessage, where
+        /// Starts the form as Start does, and hands the first dialog to act as soon as it is shown.
+        /// </summary>
+        internal static MainForm StartWithDialog(Action<CustomDialog> act, params string[] lines)
+        {
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += (sender, e) =>
+            {
+                foreach (Form open in Application.OpenForms)
+                    if (open is CustomDialog dialog && dialog.Visible)
+                    {
+                        timer.Dispose();
+                        act(dialog);
+                        return;
+                    }
+            };
+            timer.Start();
+            return Start(lines);
+        }
+
+        /// <summary>
+        /// Hands a message to the control as the message loop does: first PreProcessMessage, where
         /// ProcessCmdKey takes the keys without a character, then WndProc, where KeyPress runs.
         /// </summary>
-        private static void Send(MainForm form, int msg, int wParam)
+        private static void Send(Control control, int msg, int wParam, int lParam = 0)
         {
-            Message message = Message.Create(form.Handle, msg, (IntPtr)wParam, IntPtr.Zero);
-            if (!form.PreProcessMessage(ref message))
-                typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { message });
+            Message message = Message.Create(control.Handle, msg, (IntPtr)wParam, (IntPtr)lParam);
+            if (!control.PreProcessMessage(ref message))
+                typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { message });
         }
 
         internal static void Type(MainForm form, char character) => Send(form, 0x0102, character);
 
-        internal static void Press(MainForm form, Keys key) => Send(form, 0x0100, (int)key);
+        internal static void Press(Control control, Keys key) => Send(control, 0x0100, (int)key);
+
+        /// <summary>
+        /// Presses and releases the left mouse button inside the dialog's button with this text.
+        /// </summary>
+        internal static void Click(CustomDialog dialog, string text)
+        {
+            foreach (Control button in dialog.Controls[0].Controls)
+                if (button is Button && button.Text == text)
+                {
+                    Send(button, 0x0201, 1, 4 << 16 | 4);
+                    Send(button, 0x0202, 0, 4 << 16 | 4);
+                }
+        }
 
         internal static string Row(MainForm form, int row)
         {
