@@ -7,9 +7,9 @@ namespace Adjstuf
     public struct Border
     {
         public string Vertical;        // ║
-        public string Horiztonal;      // ══
+        public string Horizontal;      // ══
         public string BottomLeftCorner;       // ╚
-        public string TopLeftCroner;  // ╔
+        public string TopLeftCorner;  // ╔
         public string TopRightCorner; // ╗
         public string BottomRightCorner;     // ╝
     }

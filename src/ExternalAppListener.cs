@@ -384,10 +384,10 @@ namespace Adjstuf
                     int winBgCol = int.Parse(paramParts[3]);
                     int winRows = int.Parse(paramParts[4]);
                     int winCols = int.Parse(paramParts[5]);
-                    int orgin = int.Parse(paramParts[6]);
+                    int origin = int.Parse(paramParts[6]);
                     int color = int.Parse(paramParts[7]);
 
-                    mainForm.open_window(winRow, winCol, winBgRow, winBgCol, winRows, winCols, orgin, color);
+                    mainForm.open_window(winRow, winCol, winBgRow, winBgCol, winRows, winCols, origin, color);
                 }
             }
             catch

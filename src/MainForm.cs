@@ -151,8 +151,8 @@ namespace Adjstuf
                 return;
             Window top = windows[windows.Count - 1];
             cursorCell = cell;
-            cursorRow = top.roworgin + row;
-            cursorCol = top.colorgin + col;
+            cursorRow = top.rowOrigin + row;
+            cursorCol = top.colOrigin + col;
             Invalidate();
         }
 
@@ -166,12 +166,12 @@ namespace Adjstuf
             ShowCursor = false;
         }
 
-        public void open_window(int winRow, int winCol, int winBgRow, int winBgCol, int winRows, int winCols, int orgin, int color)
+        public void open_window(int winRow, int winCol, int winBgRow, int winBgCol, int winRows, int winCols, int origin, int color)
         {
             // winBgRow and winBgCol place the window's background, which the native program paints
             // itself with draw_window, so the window does not use them.
             Window window = new Window(winRows, winCols, winRow, winCol);
-            window.orgin = orgin;
+            window.origin = origin;
             windows.Add(window);
             clearscreen(0, 0, winRows, winCols, color);
         }
@@ -202,8 +202,8 @@ namespace Adjstuf
                     for (int c = 0; c < window.cells[r].Length; c++)
                     {
                         Cell cell = window.cells[r][c];
-                        int x = (window.colorgin + c) * CellWidth;
-                        int y = (window.roworgin + r) * CellHeight;
+                        int x = (window.colOrigin + c) * CellWidth;
+                        int y = (window.rowOrigin + r) * CellHeight;
                         e.Graphics.FillRectangle(cell.color.background, x, y, CellWidth, CellHeight);
                         e.Graphics.DrawString(cell.character, cellFont, cell.color.character, x - 2, y);
                     }
@@ -306,17 +306,17 @@ namespace Adjstuf
     /// </summary>
     public class Window
     {
-        public float orgin;
+        public float origin;
         public Cell[][] cells;
 
-        public int roworgin;
-        public int colorgin;
+        public int rowOrigin;
+        public int colOrigin;
 
         //Number of rows and columns, then the row and column origin of the window
-        public Window(int row, int col, int rowor, int color)
+        public Window(int row, int col, int rowOrigin, int colOrigin)
         {
-            roworgin = rowor;
-            colorgin = color;
+            this.rowOrigin = rowOrigin;
+            this.colOrigin = colOrigin;
             this.cells = new Cell[row][];
             for (int i = 0; i < row; i++)
             {

@@ -161,8 +161,8 @@ namespace Adjstuf.Tests
             {
                 Assert.Equal(2, form.windows.Count);
                 Window window = form.windows[1];
-                Assert.Equal(5, window.roworgin);
-                Assert.Equal(10, window.colorgin);
+                Assert.Equal(5, window.rowOrigin);
+                Assert.Equal(10, window.colOrigin);
                 Assert.Equal(new string('=', 20), Row(form, 0));
                 AssertColors(Color.White, Color.Red, window.cells[0][19]);
                 AssertColors(Color.Black, Color.LightGray, window.cells[1][0]);
