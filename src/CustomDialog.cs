@@ -29,7 +29,7 @@ namespace Adjstuf
         /// <summary>
         /// Holds the hot key of the chosen button; ShowDialog returns it upper-cased.
         /// </summary>
-        private char Val;
+        private char ChosenHotKey;
         private int focusedButton = 0;
 
         private bool formActivated = false;
@@ -167,21 +167,21 @@ namespace Adjstuf
                 string tagText = button.Tag.ToString();
 
                 // Enter only selects the focused button. Both the Enter path and the hot-key path
-                // write the hot key to the log through AddLogEntryPos before closing.
+                // write the hot key to the log through AddLogEntry before closing.
                 if (keyData == Keys.Return)
                 {
                     if (!button.Focused)
                         continue;
 
-                    mainForm.AddLogEntryPos(tagText);
-                    Val = tagText[0];
+                    mainForm.AddLogEntry(tagText);
+                    ChosenHotKey = tagText[0];
                     Close();
                     return true;
                 }
                 if (charPressed == tagText)
                 {
-                    mainForm.AddLogEntryPos(tagText);
-                    Val = tagText[0];
+                    mainForm.AddLogEntry(tagText);
+                    ChosenHotKey = tagText[0];
                     Close();
                     return true;
                 }
@@ -263,8 +263,8 @@ namespace Adjstuf
         private void SelectButton(object button)
         {
             Button b = button as Button;
-            mainForm.AddLogEntryPos(b.Tag.ToString());
-            Val = b.Tag.ToString()[0];
+            mainForm.AddLogEntry(b.Tag.ToString());
+            ChosenHotKey = b.Tag.ToString()[0];
             Close();
         }
 
@@ -347,8 +347,7 @@ namespace Adjstuf
 
             // display this dialog centered then start processing buttons.
             ShowDialog(mainForm);
-            char value = Val.ToString().ToUpper()[0];
-            return value;
+            return char.ToUpper(ChosenHotKey);
         }
     }
 }

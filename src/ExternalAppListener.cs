@@ -468,19 +468,19 @@ namespace Adjstuf
         /// </summary>
         private void ready_for_next_keystroke(string functionParams)
         {
-            int a = -1;
+            int key;
             if (functionParams == "<escape>")
             {
-                a = 27;
+                key = 27;
             }
             else
             {
-                a = mainForm.GetKeyFromLogFile();
+                key = mainForm.GetKeyFromLogFile();
             }
 
-            if (a != -1)
+            if (key != -1)
             {
-                ExternalApp.Keystroke(a);
+                ExternalApp.Keystroke(key);
             }
         }
 
@@ -530,7 +530,7 @@ namespace Adjstuf
         private void showCustomDialog(string specification, bool useErrorStyle)
         {
             // suspends the use of the cursor while a dialog is active.
-            bool cursorSet = mainForm.ShowCursor;
+            bool cursorShown = mainForm.ShowCursor;
             // The cursor state is restored afterwards, whatever the dialog returns.
             mainForm.ShowCursor = false;
 
@@ -561,7 +561,7 @@ namespace Adjstuf
             if (keystroke == -1)
                 keystroke = cd.ShowDialog();
 
-            mainForm.ShowCursor = cursorSet;
+            mainForm.ShowCursor = cursorShown;
             ExternalApp.Keystroke(keystroke);
         }
     }

@@ -255,16 +255,16 @@ namespace Adjstuf
         private void SendKey(int key)
         {
             if (key < 256 && !char.IsControl((char)key) && key != '<')
-                AddLogEntryPos(((char)key).ToString());
+                AddLogEntry(((char)key).ToString());
             else
-                AddLogEntryPos("<" + key + ">");
+                AddLogEntry("<" + key + ">");
             ExternalApp.Keystroke(key);
         }
 
         /// <summary>
         /// Adds text as a new entry at the end of the log while recording; otherwise does nothing.
         /// </summary>
-        public void AddLogEntryPos(string text)
+        public void AddLogEntry(string text)
         {
             if (LogFileRecording)
                 LogFile.Add(text);
