@@ -1,6 +1,4 @@
 using System.Runtime.InteropServices;
-using System.Security.Permissions;
-using System.Windows.Forms;
 
 namespace Adjstuf
 {

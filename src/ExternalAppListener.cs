@@ -77,7 +77,6 @@ namespace Adjstuf
                     byte asciiCode = b;
                     if (asciiCode == 248) asciiCode = 176;
                     if (asciiCode == 0xCD) message += "═";
-                    else if (asciiCode == 0xCD) message += "═";
                     else if (asciiCode == 0xBA) message += "║";
                     else if (asciiCode == 0xC9) message += "╔";
                     else if (asciiCode == 0xBB) message += "╗";
@@ -322,7 +321,7 @@ namespace Adjstuf
             }
 
             // Nothing was loaded beyond the blank entry, so there is nothing to replay.
-            if (mainForm.LogFile == null || mainForm.LogFile.Count <= 1)
+            if (mainForm.LogFile.Count <= 1)
             {
                 mainForm.LogFile = null;
                 return;
