@@ -35,7 +35,7 @@ namespace Adjstuf
         {
             this.mainForm = mainForm;
 
-            // Create the parameters for the window as would be used be used by the .NET Window or Form class
+            // Create the parameters for the window as would be used by the .NET Window or Form class
             // in the creation of the new window.
             CreateParams cp = new CreateParams();
             cp.Caption = "";
