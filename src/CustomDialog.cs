@@ -167,22 +167,18 @@ namespace Adjstuf
                 string tagText = button.Tag.ToString();
 
                 // Enter only selects the focused button. Both the Enter path and the hot-key path
-                // write the hot key to the log through AddLogEntry before closing.
+                // go through SelectButton, as the mouse does, so the hot key is logged before closing.
                 if (keyData == Keys.Return)
                 {
                     if (!button.Focused)
                         continue;
 
-                    mainForm.AddLogEntry(tagText);
-                    ChosenHotKey = tagText[0];
-                    Close();
+                    SelectButton(button);
                     return true;
                 }
                 if (charPressed == tagText)
                 {
-                    mainForm.AddLogEntry(tagText);
-                    ChosenHotKey = tagText[0];
-                    Close();
+                    SelectButton(button);
                     return true;
                 }
             }
